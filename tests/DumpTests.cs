@@ -28,6 +28,7 @@ namespace psa101dumpagent.Tests
 
         public DumpTests()
         {
+            Environment.SetEnvironmentVariable("TMPDIR", null);
             var folder = Directory.CreateTempSubdirectory().FullName;
             m_plesk = Path.Combine(folder, "plesk");
             m_output = Path.Combine(folder, "output");
