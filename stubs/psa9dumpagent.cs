@@ -44,6 +44,7 @@ namespace psa9dumpagent
                 while (rs.next())
                 {
                     var reseller = new Reseller();
+                    reseller.id = rs["id"];
                     reseller.Name = rs["login"];
                     getPSAResellerObject(admin, reseller,
                                          names("SELECT `login` AS `name` FROM `clients` WHERE `parent_id` = " + rs["id"]),
@@ -56,6 +57,7 @@ namespace psa9dumpagent
                 while (rs.next())
                 {
                     var client = new Client();
+                    client.id = rs["id"];
                     client.login = rs["login"];
                     getPSAClientObject(admin, client, names("SELECT `name` FROM `domains` WHERE `cl_id` = " + rs["id"])).dump();
                     result.clients.Add(client);
@@ -137,11 +139,6 @@ namespace psa9dumpagent
 
         public virtual void dump()
         {
-            using (var rs = Db.query(string.Format("SELECT `id` FROM `clients` WHERE `login` = '{0}'", Db.escape(Client.login))))
-            {
-                rs.next();
-                Client.id = rs["id"];
-            }
             using (var rs = Db.query("SELECT `param`, `val` FROM `cl_param` WHERE `cl_id` = " + Client.id))
             {
                 while (rs.next())
@@ -165,6 +162,7 @@ namespace psa9dumpagent
             : base(dumpAgent, owner, new Client(), domainNames)
         {
             Reseller = reseller;
+            Client.id = reseller.id;
             Client.login = reseller.Name;
         }
 
@@ -176,7 +174,6 @@ namespace psa9dumpagent
 
         protected virtual void assignClientToReseller()
         {
-            Reseller.id = Client.id;
         }
     }
 
