@@ -12,7 +12,7 @@ namespace psa101dumpagent
         {
         }
 
-        public IDictionary<string, string> ByObjectId(string objectId, string subscriptionType)
+        public IDictionary<string, string> ByObjectId(string objectId, string objectType)
         {
             IDictionary<string, string> result = new Dictionary<string, string>();
 
@@ -20,7 +20,7 @@ namespace psa101dumpagent
                 string.Format("SELECT `name`, `value` FROM SubscriptionProperties INNER JOIN Subscriptions ON SubscriptionProperties.subscription_id = Subscriptions.id "+
                               "WHERE Subscriptions.object_id = '{0}' AND Subscriptions.object_type = '{1}'",
                               Db.escape(objectId), 
-                              Db.escape(subscriptionType))))
+                              Db.escape(objectType))))
             {
 
                 while (qRes.next())
