@@ -113,7 +113,7 @@ namespace psa101dumpagent
                             //dump Custom Button Icon
                             if (System.IO.File.Exists(iconPath))
                             {
-                                var cb = ((PsaDumpagent)DumpAgent).CreateContentBuilder();
+                                var cb = DumpAgent.CreateContentBuilder();
                                 cb.AddFileToContent(item, 
                                                     psadumpschema.Types.CidType.CustomButtonIcon, 
                                                     iconPath, 

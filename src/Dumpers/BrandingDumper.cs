@@ -35,7 +35,7 @@ namespace psa101dumpagent.Dumpers
                 {
                     DumpEnv.execApiCli("branding_theme", atts);
 
-                    var cb = ((PsaDumpagent)DumpAgent).CreateContentBuilder();
+                    var cb = DumpAgent.CreateContentBuilder();
                     cb.AddFileToContent(contentOwner, psadumpschema.Types.CidType.BrandingTheme, dstPath, contentOwner, "branding");
                 }
                 catch (ApiCliExecutionException ex)
