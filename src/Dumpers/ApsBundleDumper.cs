@@ -31,27 +31,27 @@ namespace psa101dumpagent.Dumpers
             try
             {
                 ApsBundleFilter apsBundleFilter = null;
-                    using (var qRes = Db.query(string.Format("SELECT `type` FROM `smb_apsBundleFilters` WHERE `id` = {0}", Db.escape(filterId))))
+                using (var qRes = Db.query(string.Format("SELECT `type` FROM `smb_apsBundleFilters` WHERE `id` = {0}", Db.escape(filterId))))
+                {
+                    if (!qRes.next())
                     {
-                        if (!qRes.next())
-                        {
-                            return null;
-                        }
-
-                        apsBundleFilter = new ApsBundleFilter();
-                        apsBundleFilter.type = new ApsBundleFilter.FilterTypeEnry(qRes.getEnum<ApsBundleFilter.FilterType>("type"));
+                        return null;
                     }
 
-                    var items = new System.Collections.Generic.List<ApsBundleFilterItem>();
-                    using (var qRes = Db.query(
-                        string.Format("SELECT `propertyName`, `propertyValue` FROM `smb_apsBundleFilterItems` WHERE `filterId` = {0}", Db.escape(filterId))))
+                    apsBundleFilter = new ApsBundleFilter();
+                    apsBundleFilter.type = new ApsBundleFilter.FilterTypeEnry(qRes.getEnum<ApsBundleFilter.FilterType>("type"));
+                }
+
+                var items = new System.Collections.Generic.List<ApsBundleFilterItem>();
+                using (var qRes = Db.query(
+                    string.Format("SELECT `propertyName`, `propertyValue` FROM `smb_apsBundleFilterItems` WHERE `filterId` = {0}", Db.escape(filterId))))
+                {
+                    while (qRes.next())
                     {
-                        while (qRes.next())
-                        {
-                            items.Add(new ApsBundleFilterItem(qRes["propertyName"], qRes["propertyValue"]));
-                        }
+                        items.Add(new ApsBundleFilterItem(qRes["propertyName"], qRes["propertyValue"]));
                     }
-                    apsBundleFilter.items = items;
+                }
+                apsBundleFilter.items = items;
 
                 return apsBundleFilter;
             }

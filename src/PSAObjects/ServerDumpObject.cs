@@ -22,9 +22,9 @@ namespace psa101dumpagent
             if (!DumpEnv.Params.ForConflicts)
             {
                 PlanItemsDumper planItemsDumper = ((psa101dumpagent.Dumpers.DumpersFactory)DumpAgent.DumpersFactory).PlanItemsDumper;
-                    this.Server.accountTemplates.planItem = planItemsDumper.getPlanItems(Owner);
+                this.Server.accountTemplates.planItem = planItemsDumper.getPlanItems(Owner);
 
-                    dumpSkin();
+                dumpSkin();
             }
         }
 
