@@ -28,15 +28,15 @@ namespace psa101dumpagent.Dumpers
             {
                 if (templateItemsData.ContainsKey(ApsBundleDumper.APS_BUNDLE_FILTER_ID))
                 {
-                    var dumper = new psa101dumpagent.Dumpers.ApsBundleDumper(base.DumpAgent);
+                    var dumper = new ApsBundleDumper(base.DumpAgent);
                     template.apsBundle = dumper.dumpApsBundle(templateItemsData);
                     templateItemsData.Remove(ApsBundleDumper.APS_BUNDLE_FILTER_ID);
                 }
 
-                psa101dumpagent.PlanItemsDumper planItemsDumper = ((psa101dumpagent.Dumpers.DumpersFactory)DumpAgent.DumpersFactory).PlanItemsDumper;
+                PlanItemsDumper planItemsDumper = ((DumpersFactory)DumpAgent.DumpersFactory).PlanItemsDumper;
 
                 var planItems = planItemsDumper.PlanItemNames;
-                var templatePlanItems = new System.Collections.Generic.List<TemplatePlanItem>();
+                var templatePlanItems = new List<TemplatePlanItem>();
                 foreach (var planItem in planItems)
                 {
                     if (templateItemsData.ContainsKey(planItem))

@@ -18,7 +18,7 @@ namespace psa101dumpagent
             base.dumpClientExtra();
             if (!DumpEnv.Params.ForConflicts)
             {
-                var dumper = new psa101dumpagent.Dumpers.ApsBundleDumper(base.DumpAgent);
+                var dumper = new ApsBundleDumper(base.DumpAgent);
                 Client.preferences.apsBundle = dumper.dumpApsBundle(clientParams);
             }
         }

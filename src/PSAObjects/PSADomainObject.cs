@@ -34,7 +34,7 @@ namespace psa101dumpagent
 
                 PlanItemsDumper planItemsDumper = ((DumpersFactory)DumpAgent.DumpersFactory).PlanItemsDumper;
                 var planItems = planItemsDumper.PlanItemNames;
-                var templatePlanItems = new System.Collections.Generic.List<TemplatePlanItem>();
+                var templatePlanItems = new List<TemplatePlanItem>();
                 foreach (var planItem in planItems)
                 {
                     if (subscrProperties.ContainsKey(planItem))
@@ -44,7 +44,7 @@ namespace psa101dumpagent
                 }
                 Domain.preferences.templatePlanItem = templatePlanItems;
 
-                var dumper = new psa101dumpagent.Dumpers.ApsBundleDumper(base.DumpAgent);
+                var dumper = new ApsBundleDumper(base.DumpAgent);
                 Domain.preferences.apsBundle = dumper.dumpApsBundle(subscrProperties);
             }
         }

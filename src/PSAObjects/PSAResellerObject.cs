@@ -21,7 +21,7 @@ namespace psa101dumpagent
                 var propertiesDumper = new SubscriptionProperties(DumpAgent);
                 var subscrProperties = propertiesDumper.ByObjectId(Client.id, "client");
 
-                var apsBundleDumper = new psa101dumpagent.Dumpers.ApsBundleDumper(base.DumpAgent);
+                var apsBundleDumper = new ApsBundleDumper(base.DumpAgent);
                 Client.preferences.apsBundle = apsBundleDumper.dumpApsBundle(subscrProperties);
 
                 dumpSkin();
@@ -30,7 +30,7 @@ namespace psa101dumpagent
 
         protected virtual void dumpSkin()
         {
-            var dumper = new psa101dumpagent.Dumpers.BrandingDumper(base.DumpAgent);
+            var dumper = new BrandingDumper(base.DumpAgent);
             dumper.dumpBrandingTheme(Reseller, Reseller);
         }
 

@@ -21,7 +21,7 @@ namespace psa101dumpagent
             base.doServerDump();
             if (!DumpEnv.Params.ForConflicts)
             {
-                PlanItemsDumper planItemsDumper = ((psa101dumpagent.Dumpers.DumpersFactory)DumpAgent.DumpersFactory).PlanItemsDumper;
+                PlanItemsDumper planItemsDumper = ((DumpersFactory)DumpAgent.DumpersFactory).PlanItemsDumper;
                 this.Server.accountTemplates.planItem = planItemsDumper.getPlanItems(Owner);
 
                 dumpSkin();
@@ -30,7 +30,7 @@ namespace psa101dumpagent
 
         protected virtual void dumpSkin()
         {
-            var dumper = new psa101dumpagent.Dumpers.BrandingDumper(base.DumpAgent);
+            var dumper = new BrandingDumper(base.DumpAgent);
             dumper.dumpBrandingTheme(Admin,Server);
         }
 
