@@ -35,9 +35,8 @@ namespace psa101dumpagent.Dumpers
 
                 PlanItemsDumper planItemsDumper = ((DumpersFactory)DumpAgent.DumpersFactory).PlanItemsDumper;
 
-                var planItems = planItemsDumper.PlanItemNames;
                 var templatePlanItems = new List<TemplatePlanItem>();
-                foreach (var planItem in planItems)
+                foreach (var planItem in planItemsDumper.PlanItemNames)
                 {
                     if (templateItemsData.ContainsKey(planItem))
                     {

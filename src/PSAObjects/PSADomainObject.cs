@@ -33,9 +33,8 @@ namespace psa101dumpagent
                 var subscrProperties = propertiesDumper.ByObjectId(Domain.id, "domain");
 
                 PlanItemsDumper planItemsDumper = ((DumpersFactory)DumpAgent.DumpersFactory).PlanItemsDumper;
-                var planItems = planItemsDumper.PlanItemNames;
                 var templatePlanItems = new List<TemplatePlanItem>();
-                foreach (var planItem in planItems)
+                foreach (var planItem in planItemsDumper.PlanItemNames)
                 {
                     if (subscrProperties.ContainsKey(planItem))
                     {
